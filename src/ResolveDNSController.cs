@@ -66,11 +66,9 @@ public class ResolveDNSController : UnityEngine.MonoBehaviour {
 
       report.AppendLine("--- DNS over HTTPS (A records) ---");
       if (!APIHelper.IsUsingLocalhostEndpoint()) {
-        // On failure the callback gets ok=false and nothing is appended, so the section stays
-        // empty; the same happens on success with no A records, because done is never invoked
-        // then.
+        // On failure, or with no A record, the callback gets ok=false and the reason is reported.
         yield return FetchDoH("https://cloudflare-dns.com/dns-query", APIHelper.BASE_HOST_NAME, (ok, json) => {
-          if (ok) report.AppendLine(json);
+          report.AppendLine(ok ? json : "Failed: " + json);
         });
       } else {
         report.AppendLine("Skipped because the current endpoint is localhost.");
@@ -155,6 +153,8 @@ public class ResolveDNSController : UnityEngine.MonoBehaviour {
         var resp = JsonUtility.FromJson<DNSResponse>(req.downloadHandler.text);
         if (resp != null && resp.Answer != null && resp.Answer.Count > 0)
           done?.Invoke(true, "Resolved: " + resp.Answer[0].data);
+        else
+          done?.Invoke(false, "no A record for " + name);
       } else {
         done?.Invoke(false, req.error);
       }

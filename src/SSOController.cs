@@ -38,14 +38,20 @@ public class SSOController : UnityEngine.MonoBehaviour {
     }
 
     public void SetupDeeplink() {
-        // Each call adds another handler, so repeated sign-ins can handle a single deep link more
-        // than once.
-        Application.deepLinkActivated += deepLink => {
-            Debug.Log("Application.deepLinkActivated=" + deepLink);
-            InAppBrowser.ClearCache();
-            InAppBrowser.CloseBrowser();
-            HandleAuthResponse(SSOUtil.ParseQueryString(deepLink));
-        };
+        // Registered once, so repeated sign-ins handle a single deep link once.
+        Application.deepLinkActivated -= HandleDeepLink;
+        Application.deepLinkActivated += HandleDeepLink;
+    }
+
+    private void HandleDeepLink(string deepLink) {
+        Debug.Log("Application.deepLinkActivated=" + deepLink);
+        InAppBrowser.ClearCache();
+        InAppBrowser.CloseBrowser();
+        HandleAuthResponse(SSOUtil.ParseQueryString(deepLink));
+    }
+
+    private void OnDestroy() {
+        Application.deepLinkActivated -= HandleDeepLink;
     }
 
     public void Auth(string uuid) {

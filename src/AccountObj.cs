@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class AccountObj
+{
+    public string id;
+    public WalletObj wallet;
+    public List<Axie> axies = new List<Axie>();
+    public List<LandExploreSessionObj> exploreSessions = new List<LandExploreSessionObj>();
+    public List<ItemObj> items = new List<ItemObj>();
+    public int gemSpent;
+    public int staminaUsed;
+    public int heartUsed;
+    public int tilesExplored;
+}

@@ -1,0 +1,7 @@
+public static class AxieFormulaHelper
+{
+    public static int GetCampExploreGemCost()
+    {
+        return 20;
+    }
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class AxieSkillObj
+{
+    public bool onCooldown;
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class BattleActionResult
+{
+    public AxieBattleStateObj sourceAxie;
+    public int damage;
+    public int heal;
+}

@@ -1,0 +1,6 @@
+public enum BattleEventStatus
+{
+    Pending,
+    Progressing,
+    Completed
+}

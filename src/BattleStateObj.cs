@@ -1,0 +1,5 @@
+[System.Serializable]
+public class BattleStateObj
+{
+    public float damageModifier = 1f;
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class CampExploreResponse
+{
+    public string resultCode;
+    public string resultMessage;
+    public ExploreSessionObj data;
+}

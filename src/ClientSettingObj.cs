@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ClientSettingObj
+{
+    public string key;
+    public string value;
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class DNSAnswer
+{
+    public string data;
+}

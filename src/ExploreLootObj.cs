@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ExploreLootObj
+{
+    public string itemName;
+    public int quantity;
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class GenericExploreRequest
+{
+    public GenericExploreRequestData data;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class GetAccountTokenRequest
+{
+    public string code;
+    public string token;
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class GetAccountTokenResponse
+{
+    public string resultCode;
+    public string resultMessage;
+    public GetAccountTokenResponseData data;
+}

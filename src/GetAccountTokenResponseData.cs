@@ -1,0 +1,6 @@
+[System.Serializable]
+public class GetAccountTokenResponseData
+{
+    public string accessToken;
+    public AccountObj account;
+}

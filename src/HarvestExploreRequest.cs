@@ -1,0 +1,5 @@
+[System.Serializable]
+public class HarvestExploreRequest
+{
+    public HarvestExploreRequestData data;
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class HarvestExploreRequestData : GenericExploreRequestData
+{
+    public HarvestExploreRequestData(string walletId, string sessionId) : base(walletId, sessionId)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class HarvestExploreResponse
+{
+    public string resultCode;
+    public string resultMessage;
+    public GenericItemResponseData data;
+}

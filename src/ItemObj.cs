@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ItemObj
+{
+    public string itemName;
+    public int quantity;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class LandExploreSessionObj
+{
+    public ExploreSessionObj exploreSession;
+    public string scoutAxieId;
+}

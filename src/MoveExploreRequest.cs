@@ -1,0 +1,5 @@
+[System.Serializable]
+public class MoveExploreRequest
+{
+    public MoveExploreRequestData data;
+}

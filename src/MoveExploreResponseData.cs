@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class MoveExploreResponseData
+{
+    public ExploreSessionObj exploreSession;
+    public List<ExploreMapNodeObj> nodesExplored;
+}

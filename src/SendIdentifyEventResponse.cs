@@ -1,0 +1,5 @@
+[System.Serializable]
+public class SendIdentifyEventResponse
+{
+    public string code;
+}

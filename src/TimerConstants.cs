@@ -1,0 +1,4 @@
+public static class TimerConstants
+{
+    public const float SHORT_BATTLE_EVENT_DURATION = 1f;
+}

@@ -1,0 +1,7 @@
+public static class TriggerEvaluateHelper
+{
+    public static bool EvaluateTrigger(TriggerEventType triggerEventType, TriggerSkillEffectBase triggerEffect)
+    {
+        return triggerEffect.triggerEventType == triggerEventType;
+    }
+}

@@ -1,0 +1,7 @@
+public enum TriggerEventType
+{
+    BattleStart,
+    Damage,
+    Heal,
+    Death
+}

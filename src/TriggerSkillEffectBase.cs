@@ -1,0 +1,7 @@
+[System.Serializable]
+public class TriggerSkillEffectBase
+{
+    public TriggerEventType triggerEventType;
+    public int damage;
+    public int heal;
+}

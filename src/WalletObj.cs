@@ -1,0 +1,6 @@
+[System.Serializable]
+public class WalletObj
+{
+    public string id;
+    public int gemAmount;
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Sprite: an image known by its name.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+}
