@@ -109,6 +109,8 @@ public class LandExploreMapController : MonoBehaviour
 
         UpdateStats();
 
+        RefreshHarvestButton();
+
         InitializeAxie();
     }
 

@@ -15,7 +15,6 @@ public class GameServer
     private readonly JsonObject db;
     private readonly Dictionary<string, JsonNode> tokens = new Dictionary<string, JsonNode>();
     private HttpListener listener;
-    private Thread loop;
 
     // Usage: GameServer PORT [DATA_FILE]; it serves until the process is stopped.
     public static void Main(string[] args)
@@ -38,31 +37,33 @@ public class GameServer
         listener = new HttpListener();
         listener.Prefixes.Add("http://localhost:" + port + Root);
         listener.Start();
-        loop = new Thread(Serve) { IsBackground = true };
-        loop.Start();
+        listener.BeginGetContext(Serve, null);
     }
 
     public void Stop()
     {
-        listener?.Close();
-        loop?.Join(2000);
+        listener.Close();
     }
 
-    // Requests are served one at a time, so the in-memory data needs no locking.
-    private void Serve()
+    // The next request is taken once this one is answered, so the in-memory data needs no locking.
+    private void Serve(IAsyncResult result)
     {
-        while (listener.IsListening)
+        try
         {
-            HttpListenerContext ctx = null;
+            HttpListenerContext ctx = listener.EndGetContext(result);
             try
             {
-                ctx = listener.GetContext();
                 Handle(ctx);
             }
             catch (Exception)
             {
-                ctx?.Response.Abort();
+                ctx.Response.Abort();
             }
+            listener.BeginGetContext(Serve, null);
+        }
+        catch (Exception)
+        {
+            // The listener was stopped.
         }
     }
 
