@@ -7,7 +7,7 @@ public class AccountObj
     public WalletObj wallet;
     public List<Axie> axies = new List<Axie>();
     public List<LandExploreSessionObj> exploreSessions = new List<LandExploreSessionObj>();
-    public List<ItemObj> items = new List<ItemObj>();
+    public List<ExploreLootObj> items = new List<ExploreLootObj>();
     public int gemSpent;
     public int staminaUsed;
     public int heartUsed;

@@ -3,5 +3,5 @@ using System.Collections.Generic;
 [System.Serializable]
 public class GenericItemResponseData
 {
-    public List<ItemObj> obtainedItems;
+    public List<ExploreLootObj> obtainedItems;
 }

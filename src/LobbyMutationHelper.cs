@@ -7,7 +7,7 @@ public static class LobbyMutationHelper
     {
         AccountObj account = AxieSessionHelper.GetAccount();
 
-        foreach (ItemObj obtainedItem in responseData.obtainedItems)
+        foreach (ExploreLootObj obtainedItem in responseData.obtainedItems)
         {
             if (obtainedItem.itemName.Equals("Gem"))
             {
@@ -15,11 +15,11 @@ public static class LobbyMutationHelper
                 continue;
             }
 
-            ItemObj item = account.items.Find(accountItem => accountItem.itemName.Equals(obtainedItem.itemName));
+            ExploreLootObj item = account.items.Find(accountItem => accountItem.itemName.Equals(obtainedItem.itemName));
 
             if (item == null)
             {
-                item = new ItemObj();
+                item = new ExploreLootObj();
                 item.itemName = obtainedItem.itemName;
                 account.items.Add(item);
             }

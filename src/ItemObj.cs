@@ -1,6 +1,0 @@
-[System.Serializable]
-public class ItemObj
-{
-    public string itemName;
-    public int quantity;
-}
