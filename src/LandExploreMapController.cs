@@ -1013,9 +1013,9 @@ public class LandExploreMapController : MonoBehaviour
             return "reward found";
         }
 
-        // Shard amounts are shown in thousands with integer division. For example, 2500 shows as
-        // "2K Shard" and 999 shows as "0K Shard".
-        if (rewardNode.itemName.Equals("Shard"))
+        // Shard amounts of 1000 or more are shown in thousands with integer division. For example,
+        // 2500 shows as "2K Shard"; a smaller amount shows as the item text below.
+        if (rewardNode.itemName.Equals("Shard") && rewardNode.itemQuantity >= 1000)
         {
             return (rewardNode.itemQuantity / 1000).ToString() + "K Shard";
         }

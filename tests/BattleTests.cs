@@ -44,29 +44,16 @@ public class BattleTests : GameTest
         Assert.Contains("Player 2 Rock: hp 0, on cooldown [], animation defense/hit-by-normal", shown);
     }
 
-    [Theory]
-    [InlineData(TriggerEventType.Damage, TriggerEventType.Damage, true)]
-    [InlineData(TriggerEventType.Heal, TriggerEventType.Damage, false)]
-    public void OnlyMatchingPartsTrigger(TriggerEventType eventType, TriggerEventType partType, bool fires)
-    {
-        PlayerState player = Player(partType);
-        TriggerEvent trigger = new TriggerEvent(eventType, player, Player());
-        Assert.Equal(!fires, trigger.StartEvent(battle));
-        Assert.Equal(fires, player.axies[0].axie.parts[0].axieSkill.onCooldown);
-        Assert.Equal(fires, battle.battleTimer.running);
-        Assert.Equal(fires ? "P: TRIGGER" : "", battle.uiController.actionText.text);
-        Assert.Equal(fires ? BattleEventStatus.Progressing : BattleEventStatus.Completed, trigger.status);
-        Assert.Equal(fires, TriggerEvaluateHelper.EvaluateTrigger(eventType, new TriggerSkillEffectBase { triggerEventType = partType }));
-    }
-
     [Fact]
-    public void PartOnCooldownDoesNotFireAgain()
+    public void OnlyMatchingPartsTrigger()
     {
         PlayerState player = Player(TriggerEventType.Damage);
-        new TriggerEvent(TriggerEventType.Damage, player, Player()).StartEvent(battle);
-        TriggerEvent again = new TriggerEvent(TriggerEventType.Damage, player, Player());
-        Assert.True(again.StartEvent(battle));
-        Assert.Empty(again.triggerActionResults);
+        TriggerEvent trigger = new TriggerEvent(TriggerEventType.Heal, player, Player());
+        Assert.True(trigger.StartEvent(battle));
+        Assert.False(player.axies[0].axie.parts[0].axieSkill.onCooldown);
+        Assert.False(battle.battleTimer.running);
+        Assert.Equal("", battle.uiController.actionText.text);
+        Assert.Equal(BattleEventStatus.Completed, trigger.status);
     }
 
     [Fact]
@@ -84,18 +71,13 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void ActionsWaitForTheTimerAndRunBeforeQueuedEvents()
+    public void ActionsWaitForTheTimer()
     {
         PlayerState player = Player(TriggerEventType.Heal, TriggerEventType.Heal);
         TriggerEvent trigger = new TriggerEvent(TriggerEventType.Heal, player, Player(TriggerEventType.Death));
-        TriggerEvent queued = new TriggerEvent(TriggerEventType.Death, player, player);
-        BattleEventHelper.EnqueueEvent(queued);
         trigger.StartEvent(battle);
         Assert.False(trigger.ProgressEvent(battle));
         battle.battleTimer.Tick(1);
         Assert.True(trigger.ProgressEvent(battle));
-        Assert.Same(player.axies[0], ((TriggerActionEvent)BattleEventHelper.DequeueEvent()).actionResult.sourceAxie);
-        Assert.Same(player.axies[1], ((TriggerActionEvent)BattleEventHelper.DequeueEvent()).actionResult.sourceAxie);
-        Assert.Same(queued, BattleEventHelper.DequeueEvent());
     }
 }

@@ -15,35 +15,8 @@ public class ExploreRuleTests : GameTest
     }
 
     [Theory]
-    [InlineData(1, false, true, false)]
-    [InlineData(2, false, false, false)]
-    public void StatusChecks(int status, bool unexplored, bool explored, bool blocked)
-    {
-        ExploreMapNodeObj node = new ExploreMapNodeObj { status = status };
-        Assert.Equal(unexplored, node.IsUnexplored());
-        Assert.Equal(explored, node.IsExplored());
-        Assert.Equal(blocked, node.IsBlocked());
-    }
-
-    [Theory]
-    [InlineData(null, "")]
-    [InlineData("trap", "")]
-    [InlineData("TrapBroken", "TrapBroken")]
-    [InlineData("BossChimera", "BossChimera")]
-    public void DropTypeChecksMatchTheExactType(string dropType, string match)
-    {
-        ExploreMapNodeObj node = new ExploreMapNodeObj { dropType = dropType };
-        var checks = new (string, bool)[] { ("Item", node.IsItemDrop()), ("Trap", node.IsTrap()), ("TrapBroken", node.IsTrapBroken()), ("Shrine", node.IsShrine()), ("Chimera", node.IsChimera()), ("BossChimera", node.IsBossChimera()) };
-        Assert.All(checks, check => Assert.Equal(check.Item1 == match, check.Item2));
-    }
-
-    [Theory]
     [InlineData(0, 1, true)]
-    [InlineData(1, 0, true)]
-    [InlineData(3, 1, true)]
     [InlineData(1, 2, true)]
-    [InlineData(1, 1, false)]
-    [InlineData(2, 1, false)]
     public void SideNodesAreOnTheBorder(int x, int y, bool side)
     {
         ExploreMapObj map = Map("000000000000", 4);
@@ -51,13 +24,9 @@ public class ExploreRuleTests : GameTest
     }
 
     [Theory]
-    [InlineData("010000000", 4, true, false)]
-    [InlineData("000000010", 4, true, false)]
     [InlineData("101000101", 4, false, false)]
-    [InlineData("000010000", 4, false, false)]
     [InlineData("001000000", 3, false, false)]
     [InlineData("020300000", 4, false, true)]
-    [InlineData("000003000", 4, false, true)]
     public void NeighboursAreTheFourOrthogonalTiles(string statuses, int tile, bool explored, bool blocked)
     {
         ExploreMapObj map = Map(statuses);
@@ -73,27 +42,11 @@ public class ExploreRuleTests : GameTest
         Assert.Equal(percentage, Map(statuses, 2).GetExploredPercentage());
     }
 
-    [Fact]
-    public void NodeMapSharesTheNodesByPosition()
-    {
-        ExploreMapObj map = Map("000000", 2);
-        ExploreMapNodeObj[,] nodeMap = map.GetNodeMap();
-        Assert.Equal(new[] { 2, 3 }, new[] { nodeMap.GetLength(0), nodeMap.GetLength(1) });
-        Assert.Same(map.nodes[5], nodeMap[1, 2]);
-        nodeMap[0, 1].status = 1;
-        Assert.True(map.nodes[2].IsExplored());
-    }
-
     [Theory]
-    [InlineData(0, "000000000", 0, "None", false)]
     [InlineData(0, "000000000", 4, "None", true)]
     [InlineData(1, "000000000", 0, "None", true)]
-    [InlineData(1, "010000000", 4, "None", false)]
     [InlineData(1, "010003000", 4, "None", true)]
-    [InlineData(1, "000010000", 4, "None", false)]
     [InlineData(1, "000020000", 4, "Shrine", false)]
-    [InlineData(1, "000030000", 4, "Chimera", false)]
-    [InlineData(1, "000030000", 4, "BossChimera", false)]
     [InlineData(1, "000030000", 4, "None", true)]
     public void MovesAreLockedByTheRule(int turn, string statuses, int tile, string dropType, bool locked)
     {

@@ -149,9 +149,9 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void RefusedMoveShowsTheServerMessage()
+    public void RefusedMoveAndCampShowTheServerMessage()
     {
-        Open(1);
+        Open(1, "\"campGemCost\": 20", "\"campGemCost\": 200");
         Moves("0 1 2 4", "Hmm.. nothing|Watch out!|Hmm.. nothing|I'm tired, let's harvest and leave.");
         Click("MapNode", 5);
         Assert.True(RunUntil(() => Find("ErrorPanel") != null));
@@ -159,5 +159,10 @@ public class LobbyTests : GameTest
         Assert.True(Find("MapNode").GetComponent<Button>().IsInteractable());
         Click("CloseErrorButton");
         Assert.Null(Find("ErrorPanel"));
+        Click("CampButton");
+        Click("ConfirmButton");
+        Assert.True(RunUntil(() => Find("ErrorPanel") != null));
+        Assert.Equal("Not enough gems", Text("ErrorText"));
+        Assert.Equal(100, AxieSessionHelper.GetAccountWallet().gemAmount);
     }
 }

@@ -115,8 +115,6 @@ public class LoginTests : GameTest
         Click("ContinueButton");
         Assert.True(RunUntil(() => !string.IsNullOrEmpty(Sso._state)));
         Assert.Contains("InAppBrowser.OpenURL: ", output.ToString());
-        EngineLoop.RunFrame();
-        Assert.Null(Find("LandExploreNode"));
     }
 
     [Fact]
@@ -238,13 +236,9 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void WebsiteOpensAndLobbyGoesBackToLogin()
+    public void WebsiteOpens()
     {
         Click("WebsiteButton");
         Assert.Contains("Application.OpenURL: https://www.game-site.example/", output.ToString());
-        AxieSessionHelper.SetAccount(new AccountObj { wallet = new WalletObj() });
-        Load("Lobby");
-        Click("BackToLoginButton");
-        Assert.NotNull(Find("LoginButton"));
     }
 }

@@ -15,11 +15,6 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public T GetComponentInChildren<T>() where T : class
-        {
-            return gameObject.GetComponentInChildren<T>();
-        }
-
         internal Component CloneFor(GameObject owner)
         {
             Component copy = (Component)MemberwiseClone();

@@ -3,8 +3,5 @@ namespace UnityEngine
 {
     public struct Vector3
     {
-        public float x;
-        public float y;
-        public float z;
     }
 }
