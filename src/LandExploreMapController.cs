@@ -435,6 +435,9 @@ public class LandExploreMapController : MonoBehaviour
             exploreMap.stamina = exploreMapObj.stamina;
             exploreMap.health = exploreMapObj.health;
 
+            // Point the session back at the local map, as after a move.
+            exploreSessionObj.cachedData = exploreMap;
+
             // Gems are debited locally using the formula cost rather than a value taken from the
             // response.
             AxieSessionHelper.UpdateGemSpent(AxieFormulaHelper.GetCampExploreGemCost());
@@ -456,6 +459,15 @@ public class LandExploreMapController : MonoBehaviour
                 : "Something went wrong.";
 
             pendingMapBusyTarget = null;
+            RefreshCampButton();
+            if (exploreMap.health <= 0)
+            {
+                IdleAnimationOutOfHealth();
+            }
+            else
+            {
+                IdleAnimationOutOfStamina();
+            }
             lobbyController.DisplayErrorPanel(resultMessage);
         }
     }

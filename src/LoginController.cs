@@ -190,6 +190,7 @@ public class LoginController : MonoBehaviour
             if (maintenanceFlag == 1) {
                string maintenanceMsg = AxieSessionHelper.GetMaintenanceMessage();
                DisplayMaintenancePanel(maintenanceMsg);
+               EnableLoginInputs();
             }
             else {
                InitiateLogin();
@@ -226,6 +227,7 @@ public class LoginController : MonoBehaviour
             if (maintenanceFlag == 1) {
                string maintenanceMsg = AxieSessionHelper.GetMaintenanceMessage();
                DisplayMaintenancePanel(maintenanceMsg);
+               EnableLoginInputs();
             }
             else {
                ContinueSession();
@@ -476,6 +478,7 @@ public class LoginController : MonoBehaviour
             if (maintenanceFlag == 1) {
                string maintenanceMsg = AxieSessionHelper.GetMaintenanceMessage();
                DisplayMaintenancePanel(maintenanceMsg);
+               EnableLoginInputs();
             }
             else {
                PrepareCopyLoginLink();

@@ -52,7 +52,7 @@ public class MavisIdController : MonoBehaviour
         }, listener);
 
         if (!Application.runInBackground)
-            result.AsyncWaitHandle.WaitOne();
+            Application.runInBackground = true;
     }
 
     public void ListenQuery()
@@ -68,7 +68,7 @@ public class MavisIdController : MonoBehaviour
         }, listener);
 
         if (!Application.runInBackground)
-            result.AsyncWaitHandle.WaitOne();
+            Application.runInBackground = true;
     }
 
 
@@ -138,7 +138,7 @@ public class MavisIdController : MonoBehaviour
         }, listener);
 
         if (!Application.runInBackground)
-            result.AsyncWaitHandle.WaitOne();
+            Application.runInBackground = true;
     }
 
     void HandleHttpListenerCallback(System.Object state)

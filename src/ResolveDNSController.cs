@@ -102,7 +102,7 @@ public class ResolveDNSController : UnityEngine.MonoBehaviour {
     static string DoTlsProbe(string host, int port, string httpPath, int timeoutMs) {
       var sb = new StringBuilder();
       try {
-        var tcp = new TcpClient();
+        using var tcp = new TcpClient();
         var connectTask = tcp.ConnectAsync(host, port);
         // Wait returns false after timeoutMs (5000 in practice) while the connect may still be
         // running; the timeout is reported through the catch below.
@@ -110,7 +110,7 @@ public class ResolveDNSController : UnityEngine.MonoBehaviour {
           throw new TimeoutException("TCP connect timeout");
         }
 
-        var ssl = new SslStream(
+        using var ssl = new SslStream(
           tcp.GetStream(),
           false,
           (sender, cert, chain, errors) => {
@@ -144,7 +144,7 @@ public class ResolveDNSController : UnityEngine.MonoBehaviour {
 
     static IEnumerator FetchDoH(string baseUrl, string name, Action<bool, string> done) {
       string url = baseUrl + "?name=" + name + "&type=A";
-      var req = UnityWebRequest.Get(url);
+      using var req = UnityWebRequest.Get(url);
       req.SetRequestHeader("accept", "application/dns-json");
       req.timeout = 10;
       yield return req.SendWebRequest();

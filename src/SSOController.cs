@@ -86,8 +86,9 @@ public class SSOController : UnityEngine.MonoBehaviour {
         // Only one request is accepted; the listener is closed after the first callback.
         var asyncResult = desktopHttpListener.BeginGetContext(result => context.Send(HandleHttpListenerCallback, result), desktopHttpListener);
         if (!Application.runInBackground) {
-            // Don't allow the user to quit the game to return/wait for callback. makes it too confusing.
-            asyncResult.AsyncWaitHandle.WaitOne();
+            // Keep the game running while the user is in the browser, so the callback is handled
+            // without blocking the main thread before the link is shown.
+            Application.runInBackground = true;
         }
     }
 
@@ -99,7 +100,12 @@ public class SSOController : UnityEngine.MonoBehaviour {
         var result = (IAsyncResult)state;
         var httpListener = (HttpListener)result.AsyncState;
 
-        context = httpListener.EndGetContext(result);
+        // A listener closed by ClearPendingDesktopAuthSession completes its pending call too.
+        try {
+            context = httpListener.EndGetContext(result);
+        } catch (ObjectDisposedException) {
+            return;
+        }
         var response = context.Response;
         var responseString = "<html><head><style>body {background-color: #f2f5fa; display: flex; align-items: center; justify-content: center; height: 100vh;} .message-box { background-color: #ffffff; border: 1px solid #cccccc; padding: 20px; text-align: center; font-family: Arial, sans-serif;}</style></head><body><div class='message-box'><h1>Login Successful</h1><p>Please close the browser tab and return to Axie Quest.</p></div></body></html>.";
         var buffer = Encoding.UTF8.GetBytes(responseString);

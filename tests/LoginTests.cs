@@ -55,10 +55,10 @@ public class LoginTests : GameTest
     }
 
     [Theory]
-    [InlineData(null, null, "ServerDownPanel", "The server is down", true)]
-    [InlineData("\"CLIENT_MIN_VERSION\": \"1\"", "\"CLIENT_MIN_VERSION\": \"2\"", "NeedUpdatePanel", "A new version is out", true)]
-    [InlineData("\"MAINTENANCE_FLAG\": \"0\"", "\"MAINTENANCE_FLAG\": \"1\"", "MaintenancePanel", "The game is under maintenance.", false)]
-    public void SettingsStopTheSignIn(string from, string to, string panel, string message, bool loginBack)
+    [InlineData(null, null, "ServerDownPanel", "The server is down")]
+    [InlineData("\"CLIENT_MIN_VERSION\": \"1\"", "\"CLIENT_MIN_VERSION\": \"2\"", "NeedUpdatePanel", "A new version is out")]
+    [InlineData("\"MAINTENANCE_FLAG\": \"0\"", "\"MAINTENANCE_FLAG\": \"1\"", "MaintenancePanel", "The game is under maintenance.")]
+    public void SettingsStopTheSignIn(string from, string to, string panel, string message)
     {
         if (from != null)
         {
@@ -68,7 +68,7 @@ public class LoginTests : GameTest
         Assert.True(RunUntil(() => Find(panel) != null));
         Assert.StartsWith(message, Text(panel));
         Assert.True(string.IsNullOrEmpty(Sso._state));
-        Assert.Equal(loginBack, Find("LoginButton").GetComponent<Button>().IsInteractable());
+        Assert.True(Find("LoginButton").GetComponent<Button>().IsInteractable());
     }
 
     [Fact]
@@ -143,6 +143,7 @@ public class LoginTests : GameTest
     public void CopiedLoginLinkSignsInThroughTheListener()
     {
         Serve();
+        Application.runInBackground = false;
         Click("CopyLoginLinkButton");
         Assert.True(RunUntil(() => Find("CopyLoginLinkModal") != null));
         string link = Find("CopyLoginLinkInput").GetComponent<TMP_InputField>().text;
@@ -216,6 +217,7 @@ public class LoginTests : GameTest
     public void BrowserSignInCallbackLoadsTheLobby()
     {
         Serve();
+        Application.runInBackground = false;
         Click("BrowserSignInButton");
         MavisIdController hub = Find("LoginController").GetComponent<MavisIdController>();
         Assert.Contains("Application.OpenURL: https://", output.ToString());
@@ -227,9 +229,11 @@ public class LoginTests : GameTest
     [Fact]
     public void FragmentAndQueryListenersAnswerAndLog()
     {
+        Application.runInBackground = false;
         Click("ListenFragmentButton");
         Assert.Contains("window.location", Get("http://localhost:9898/auth/callback/#access_token=abc"));
         Assert.Contains("http://localhost:9898/auth/callback/", output.ToString());
+        Application.runInBackground = false;
         Click("ListenQueryButton");
         Assert.Contains("Login Successful", Get("http://localhost:8989/auth/callback?access_token=abc"));
         Assert.Contains("access_token received=True", output.ToString());
