@@ -46,7 +46,7 @@ public class MavisIdController : MonoBehaviour
         listener.Start();
 
         SynchronizationContext context = SynchronizationContext.Current;
-        IAsyncResult result = listener.BeginGetContext((IAsyncResult result) =>
+        listener.BeginGetContext((IAsyncResult result) =>
         {
             context.Send(HandleHttpListenerCallbackFragment, result);
         }, listener);
@@ -62,7 +62,7 @@ public class MavisIdController : MonoBehaviour
         listener.Start();
 
         SynchronizationContext context = SynchronizationContext.Current;
-        IAsyncResult result = listener.BeginGetContext((IAsyncResult result) =>
+        listener.BeginGetContext((IAsyncResult result) =>
         {
             context.Send(HandleHttpListenerCallbackQuery, result);
         }, listener);
@@ -132,7 +132,7 @@ public class MavisIdController : MonoBehaviour
         listener.Start();
 
         SynchronizationContext context = SynchronizationContext.Current;
-        IAsyncResult result = listener.BeginGetContext((IAsyncResult result) =>
+        listener.BeginGetContext((IAsyncResult result) =>
         {
             context.Send(HandleHttpListenerCallback, result);
         }, listener);

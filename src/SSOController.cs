@@ -84,7 +84,7 @@ public class SSOController : UnityEngine.MonoBehaviour {
         // Unity context so handling runs on the main thread.
         var context = SynchronizationContext.Current;
         // Only one request is accepted; the listener is closed after the first callback.
-        var asyncResult = desktopHttpListener.BeginGetContext(result => context.Send(HandleHttpListenerCallback, result), desktopHttpListener);
+        desktopHttpListener.BeginGetContext(result => context.Send(HandleHttpListenerCallback, result), desktopHttpListener);
         if (!Application.runInBackground) {
             // Keep the game running while the user is in the browser, so the callback is handled
             // without blocking the main thread before the link is shown.
