@@ -1173,16 +1173,16 @@ public class LandExploreMapController : MonoBehaviour
             return;
         }
 
-        HarvestExploreRequest harvestSilverChestRequest = new HarvestExploreRequest();
+        HarvestExploreRequest harvestExploreRequest = new HarvestExploreRequest();
 
         HarvestExploreRequestData requestData = new HarvestExploreRequestData(
                     AxieSessionHelper.GetAccountWallet().id,
                     exploringSessionNode.sessionRef.exploreSession.id
             );
 
-        harvestSilverChestRequest.data = requestData;
+        harvestExploreRequest.data = requestData;
 
-        APIHelper.HarvestExplore(harvestSilverChestRequest, CheckHarvestExploreResponse);
+        APIHelper.HarvestExplore(harvestExploreRequest, CheckHarvestExploreResponse);
     }
 
     public void CheckHarvestExploreResponse()
