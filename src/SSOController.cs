@@ -110,9 +110,9 @@ public class SSOController : UnityEngine.MonoBehaviour {
         var responseString = "<html><head><style>body {background-color: #f2f5fa; display: flex; align-items: center; justify-content: center; height: 100vh;} .message-box { background-color: #ffffff; border: 1px solid #cccccc; padding: 20px; text-align: center; font-family: Arial, sans-serif;}</style></head><body><div class='message-box'><h1>Login Successful</h1><p>Please close the browser tab and return to Axie Quest.</p></div></body></html>.";
         var buffer = Encoding.UTF8.GetBytes(responseString);
         response.ContentLength64 = buffer.Length;
-        var ouput = response.OutputStream;
-        ouput.Write(buffer, 0, buffer.Length);
-        ouput.Close();
+        var output = response.OutputStream;
+        output.Write(buffer, 0, buffer.Length);
+        output.Close();
 
         httpListener.Close();
         // Clears the field only when it still refers to this listener, so a newer session's
