@@ -24,7 +24,7 @@ public class TriggerEvent : BattleEvent
             return true;
         }
 
-        var listBattleActions = false;
+        var anyAxieTriggered = false;
         this.triggerActionResults = new List<BattleActionResult>();
         foreach (var axieState in this.sourcePlayerState.axies) {
             var triggeredSkills = new List<TriggerSkillEffectBase>();
@@ -52,13 +52,13 @@ public class TriggerEvent : BattleEvent
             if (triggeredSkills.Count > 0) {
                 var actionResult = axieState.CalculateTriggerEventResult(triggeredSkills, this.sourcePlayerState, this.targetPlayerState, controller.battleState.damageModifier);
                 this.triggerActionResults.Add(actionResult);
-                listBattleActions = true;
+                anyAxieTriggered = true;
             }
         }
 
         // The notice and timer appear only when some axie triggered; otherwise the event completes
         // at once with no delay.
-        if (listBattleActions) {
+        if (anyAxieTriggered) {
             controller.uiController.DisplayAction("TRIGGER", this.sourcePlayerState);
             controller.battleTimer.StartTimer(delay);
             this.status = BattleEventStatus.Progressing;
