@@ -67,8 +67,8 @@ public class ResolveDNSController : UnityEngine.MonoBehaviour {
       report.AppendLine("--- DNS over HTTPS (A records) ---");
       if (!APIHelper.IsUsingLocalhostEndpoint()) {
         // On failure, or with no A record, the callback gets ok=false and the reason is reported.
-        yield return FetchDoH("https://cloudflare-dns.com/dns-query", APIHelper.BASE_HOST_NAME, (ok, json) => {
-          report.AppendLine(ok ? json : "Failed: " + json);
+        yield return FetchDoH("https://cloudflare-dns.com/dns-query", APIHelper.BASE_HOST_NAME, (ok, message) => {
+          report.AppendLine(ok ? message : "Failed: " + message);
         });
       } else {
         report.AppendLine("Skipped because the current endpoint is localhost.");
@@ -115,12 +115,12 @@ public class ResolveDNSController : UnityEngine.MonoBehaviour {
           false,
           (sender, cert, chain, errors) => {
             if (cert != null) {
-              var c2 = new X509Certificate2(cert);
-              sb.AppendLine("[CERT] Subject=" + c2.Subject);
-              sb.AppendLine("[CERT] Issuer=" + c2.Issuer);
-              sb.AppendLine($"[CERT] NotBefore={c2.NotBefore}, NotAfter={c2.NotAfter}");
+              var certificate = new X509Certificate2(cert);
+              sb.AppendLine("[CERT] Subject=" + certificate.Subject);
+              sb.AppendLine("[CERT] Issuer=" + certificate.Issuer);
+              sb.AppendLine($"[CERT] NotBefore={certificate.NotBefore}, NotAfter={certificate.NotAfter}");
               var sha = System.Security.Cryptography.SHA256.Create();
-              var thumb = BitConverter.ToString(sha.ComputeHash(c2.RawData)).Replace("-", "");
+              var thumb = BitConverter.ToString(sha.ComputeHash(certificate.RawData)).Replace("-", "");
               sb.AppendLine("[CERT] SHA256=" + thumb);
             } else {
               sb.AppendLine("[CERT] No certificate object provided.");
