@@ -173,7 +173,7 @@ public class MavisIdController : MonoBehaviour
             clientId = AxieSessionHelper.GetSSOClient();
         }
 
-        Application.OpenURL(url + clientId + "&redirect_uri=https://www.game-login.example/auth/callback&state=" + _state);
+        Application.OpenURL(url + clientId + "&redirect_uri=" + redirectUrl + "&state=" + _state);
     }
 
     void HandleAuthResponse(NameValueCollection parameters)
