@@ -184,7 +184,6 @@ public class MavisIdController : MonoBehaviour
         else if (string.Equals(parameters.Get("state"), _state))
         {
             string authCode = parameters.Get("code"); // authentication code for getting an access token
-            string scope = parameters.Get("scope");
 
             APIHelper.GetTokenAccount(authCode, Callback); // Processing...
         }

@@ -154,7 +154,6 @@ public class SSOController : UnityEngine.MonoBehaviour {
         // session; an empty or different state ends the attempt without an exchange.
         if (!string.IsNullOrEmpty(state) && state.Equals(_state)) {
             string code = parameters.Get("code");
-            string scope = parameters.Get("scope");
             ClearPendingDesktopAuthSession();
             APIHelper.GetTokenAccount(code, Callback);
         } else {
