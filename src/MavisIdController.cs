@@ -45,10 +45,10 @@ public class MavisIdController : MonoBehaviour
         listener.Prefixes.Add("http://localhost:" + 9898 + "/auth/callback/");
         listener.Start();
 
-        SynchronizationContext context = SynchronizationContext.Current;
+        SynchronizationContext mainThreadContext = SynchronizationContext.Current;
         listener.BeginGetContext((IAsyncResult result) =>
         {
-            context.Send(HandleHttpListenerCallbackFragment, result);
+            mainThreadContext.Send(HandleHttpListenerCallbackFragment, result);
         }, listener);
 
         if (!Application.runInBackground)
@@ -61,10 +61,10 @@ public class MavisIdController : MonoBehaviour
         listener.Prefixes.Add("http://localhost:" + 8989 + "/auth/callback/");
         listener.Start();
 
-        SynchronizationContext context = SynchronizationContext.Current;
+        SynchronizationContext mainThreadContext = SynchronizationContext.Current;
         listener.BeginGetContext((IAsyncResult result) =>
         {
-            context.Send(HandleHttpListenerCallbackQuery, result);
+            mainThreadContext.Send(HandleHttpListenerCallbackQuery, result);
         }, listener);
 
         if (!Application.runInBackground)
@@ -131,10 +131,10 @@ public class MavisIdController : MonoBehaviour
         listener.Prefixes.Add(_listenUri);
         listener.Start();
 
-        SynchronizationContext context = SynchronizationContext.Current;
+        SynchronizationContext mainThreadContext = SynchronizationContext.Current;
         listener.BeginGetContext((IAsyncResult result) =>
         {
-            context.Send(HandleHttpListenerCallback, result);
+            mainThreadContext.Send(HandleHttpListenerCallback, result);
         }, listener);
 
         if (!Application.runInBackground)

@@ -82,9 +82,9 @@ public class SSOController : UnityEngine.MonoBehaviour {
         desktopHttpListener.Start();
         // The listener callback comes back on a pool thread; it is marshalled onto the captured
         // Unity context so handling runs on the main thread.
-        var context = SynchronizationContext.Current;
+        var mainThreadContext = SynchronizationContext.Current;
         // Only one request is accepted; the listener is closed after the first callback.
-        desktopHttpListener.BeginGetContext(result => context.Send(HandleHttpListenerCallback, result), desktopHttpListener);
+        desktopHttpListener.BeginGetContext(result => mainThreadContext.Send(HandleHttpListenerCallback, result), desktopHttpListener);
         if (!Application.runInBackground) {
             // Keep the game running while the user is in the browser, so the callback is handled
             // without blocking the main thread before the link is shown.
